@@ -20,8 +20,8 @@ namespace Obmetra.PlexNet.Core.Security.Authorization
             if (attribute is AuthorizeAttribute authorizeAttribute)
             {
                 // An attribute without roles admits any authenticated principal.
-                if ((string.IsNullOrWhiteSpace(authorizeAttribute.Roles)) &&
-                    (Thread.CurrentPrincipal?.Identity?.IsAuthenticated == true)) return true;
+                if (string.IsNullOrWhiteSpace(authorizeAttribute.Roles))
+                    return Thread.CurrentPrincipal?.Identity?.IsAuthenticated == true;
 
                 // Roles are split on commas without trimming, so "Admin, User" asks for role "
                 // User" with a leading space.
@@ -43,8 +43,8 @@ namespace Obmetra.PlexNet.Core.Security.Authorization
 
             if (attribute is AuthorizeAttribute authorizeAttribute)
             {
-                if ((string.IsNullOrWhiteSpace(authorizeAttribute.Roles)) &&
-                    (Thread.CurrentPrincipal?.Identity?.IsAuthenticated == true)) return true;
+                if (string.IsNullOrWhiteSpace(authorizeAttribute.Roles))
+                    return Thread.CurrentPrincipal?.Identity?.IsAuthenticated == true;
 
                 foreach (string role in authorizeAttribute.Roles.Split(','))
                     if (Thread.CurrentPrincipal?.IsInRole(role) == true) return true;
