@@ -13,8 +13,8 @@ namespace Obmetra.PlexNet.Core.Security.Authorization
         /// </summary>
         public bool CheckPermission()
         {
-            var stackTrace = new StackFrame(1);
-            var methodBase = stackTrace.GetMethod();
+            var stackFrame = new StackFrame(1);
+            var methodBase = stackFrame.GetMethod();
 
             var attribute = methodBase?.GetCustomAttribute(typeof(AuthorizeAttribute));
             if (attribute is AuthorizeAttribute authorizeAttribute)
