@@ -71,9 +71,9 @@ namespace Obmetra.PlexNet.Core.Security.Claims
         public string Name =>
             Claims.FirstOrDefault(o => o.Type == NameClaimType)?.Value;
 
-        public string NameClaimType { get; } = "http://schemas.xmlsoap.org/ws/2005/05/identity/claims/name";
+        public string NameClaimType { get; } = ClaimTypes.Name;
 
-        public string RoleClaimType { get; } = "http://schemas.microsoft.com/ws/2008/06/identity/claims/role";
+        public string RoleClaimType { get; } = ClaimTypes.Role;
 
         public void AddClaim(Claim claim)
         {
