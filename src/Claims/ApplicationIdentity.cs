@@ -102,7 +102,7 @@ namespace Obmetra.PlexNet.Core.Security.Claims
         /// </summary>
         public IEnumerable<Claim> FindAll(Predicate<Claim> match) =>
             (from p in Claims
-             where match(p) == true
+             where match(p)
              select p).ToList().AsReadOnly();
 
         public bool HasClaim(string type, string value)
@@ -128,7 +128,7 @@ namespace Obmetra.PlexNet.Core.Security.Claims
                 throw new ArgumentNullException(nameof(match));
             }
 
-            return Claims.Any(p => match.Invoke(p));
+            return Claims.Any(p => match(p));
         }
 
         public bool RemoveClaim(Claim claim)
